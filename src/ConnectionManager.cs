@@ -81,7 +81,7 @@ public class ConnectionManager : IDisposable
             ("Spin axis", Lr(shot.SpinAxisDeg)),
             ("Club speed", shot.ClubSpeedMph is double cs ? $"{cs:0.0} mph" : "—")
         };
-        StatusBoard.SetNumbers($"Shot {_shotNumber} · {DateTime.Now:h:mm:ss tt}", rows);
+        StatusBoard.SetNumbers($"Shot {_shotNumber++} · {DateTime.Now:h:mm:ss tt}", rows);
         _openGolfSimConnection?.SendShot(new ShotData()
         {
             BallSpeed = shot.BallSpeedMph,
@@ -118,9 +118,9 @@ public class ConnectionManager : IDisposable
             FaceToTarget = shot.FaceDeg ?? 0,
             AngleOfAttack = shot.AttackAngleDeg ?? 0
         } : null;
-        // _shotNumber advances only here, after a shot goes out over Open Connect.
+        // Open Connect sends the number the status board showed for this shot.
         _openConnectClient.SendAsync(JsonSerializer.Serialize(
-            OpenConnectApiMessage.CreateShotData(_shotNumber++, ball, club), SkipNulls));
+            OpenConnectApiMessage.CreateShotData(_shotNumber - 1, ball, club), SkipNulls));
     }
 
     private static void LogClubCheck(LaunchShot shot)
